@@ -3,13 +3,21 @@ using System.IO;
 using Xunit;
 
 // One class: each test changes the process's current folder and console.
-public class PackageUnpackerTests
+public class PackageUnpackerTests : IDisposable
 {
+	private readonly string dir;
+
 	public PackageUnpackerTests()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "zba-" + Guid.NewGuid().ToString("N"));
+		dir = Path.Combine(Path.GetTempPath(), "zba-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		Directory.SetCurrentDirectory(dir);
+	}
+
+	public void Dispose()
+	{
+		Directory.SetCurrentDirectory(Path.GetTempPath());
+		Directory.Delete(dir, true);
 	}
 
 	private static string Run(string package, params string[] args)
